@@ -6,6 +6,7 @@ namespace WorkWithBlocks
     using System;
     using System.Runtime.CompilerServices;
     using System.Windows.Forms;
+    using Application = HostMgd.ApplicationServices.Application;
     using Teigha.DatabaseServices;
     using Teigha.Geometry;
     using Teigha.Runtime;
