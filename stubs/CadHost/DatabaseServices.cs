@@ -54,6 +54,7 @@ namespace Teigha.DatabaseServices
             MinPoint = new Point3d(p.Min(q => q.X), p.Min(q => q.Y), p.Min(q => q.Z)),
             MaxPoint = new Point3d(p.Max(q => q.X), p.Max(q => q.Y), p.Max(q => q.Z))
         };
+        internal bool Touches(Extents3d o) => MinPoint.X <= o.MaxPoint.X && MaxPoint.X >= o.MinPoint.X && MinPoint.Y <= o.MaxPoint.Y && MaxPoint.Y >= o.MinPoint.Y;
     }
 
     public class Database
@@ -219,7 +220,7 @@ namespace Teigha.DatabaseServices
         public string Name => ((BlockTableRecord)block.GetObject(OpenMode.ForRead)).Name;
         internal override string DxfName => "INSERT";
         public override Extents3d GeometricExtents => Extents3d.Box(block.Db.Objs.OfType<Entity>().Where(e => e.OwnerId == block)
-            .SelectMany(e => new[] { e.GeometricExtents.MinPoint, e.GeometricExtents.MaxPoint })
+            .Select(e => e.GeometricExtents).SelectMany(x => new[] { x.MinPoint, x.MaxPoint })
             .Select(p => new Point3d(p.X + Position.X, p.Y + Position.Y, p.Z + Position.Z)));
     }
 }

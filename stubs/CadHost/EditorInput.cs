@@ -135,8 +135,7 @@ namespace HostMgd.EditorInput
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon)
         {
             Extents3d box = Extents3d.Box(polygon);
-            return new PromptSelectionResult(db.ModelSpace.Where(e => !db.IsOff(e.Layer) && e.GeometricExtents.MinPoint.X <= box.MaxPoint.X
-                && e.GeometricExtents.MaxPoint.X >= box.MinPoint.X && e.GeometricExtents.MinPoint.Y <= box.MaxPoint.Y && e.GeometricExtents.MaxPoint.Y >= box.MinPoint.Y));
+            return new PromptSelectionResult(db.ModelSpace.Where(e => !db.IsOff(e.Layer) && e.GeometricExtents.Touches(box)));
         }
     }
 }
