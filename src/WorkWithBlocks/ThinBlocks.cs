@@ -58,6 +58,7 @@ namespace WorkWithBlocks
                 if (per.ObjectId == ObjectId.Null)
                 {
                     ed.WriteMessage("\nНет выбранных объектов. Программа завершила работу.");
+                    System.Windows.Forms.Application.RemoveMessageFilter(oFilter);
                     return;
                 }
                 else
@@ -123,7 +124,7 @@ namespace WorkWithBlocks
                             PromptSelectionResult psrInFram = ed.SelectCrossingPolygon(P3dc);
                             if (psrInFram.Status != PromptStatus.OK)
                             {
-                                return;
+                                continue;
                             }
                             ObjectIdCollection IdsInFram = new ObjectIdCollection();
                             IdsInFram = new ObjectIdCollection(psrInFram.Value.GetObjectIds());
@@ -163,11 +164,11 @@ namespace WorkWithBlocks
                                         }
                                     }
                                 }
-                                pm.MeterProgress();
-                                // Pumps pending window messages so the key press reaches the
-                                // filter and the progress bar can repaint.
-                                System.Windows.Forms.Application.DoEvents();
                             }
+                            pm.MeterProgress();
+                            // Pumps pending window messages so the key press reaches the
+                            // filter and the progress bar can repaint.
+                            System.Windows.Forms.Application.DoEvents();
                         }
                         // Only after every object has been checked are the layer moves saved.
                         transaction.Commit();
@@ -175,6 +176,7 @@ namespace WorkWithBlocks
                     else
                     {
                         ed.WriteMessage("\nВыбранные объекты отработаны");
+                        System.Windows.Forms.Application.RemoveMessageFilter(oFilter);
                         return;
                     }
                 }
