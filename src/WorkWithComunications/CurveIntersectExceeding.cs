@@ -48,8 +48,14 @@ namespace WorkWithComunications
                 {
                     PromptIntegerOptions pdo = new PromptIntegerOptions("Введите нужное количество знаков после запятой, в превышениях");
                     pdo.LowerLimit = 0;
-                    pdo.UpperLimit = 32767;
-                    decimalPlacesNumber = ed.GetInteger(pdo).Value;
+                    pdo.UpperLimit = 15;
+                    PromptIntegerResult pir = ed.GetInteger(pdo);
+                    if (pir.Status != PromptStatus.OK)
+                    {
+                        xline.Dispose();
+                        return;
+                    }
+                    decimalPlacesNumber = pir.Value;
                 }
 
                 ObjectIdCollection idColl;
@@ -101,6 +107,11 @@ namespace WorkWithComunications
                         }
                     }
                 }
+                foreach (Curve flatCurve in flatCurves)
+                {
+                    flatCurve.Dispose();
+                }
+                xline.Dispose();
                 tr.Commit();
             }
         }

@@ -105,6 +105,7 @@ namespace Teigha.DatabaseServices
         public ObjectId ObjectId { get; internal set; }
         internal virtual string DxfName => "";
         internal DBObject Copy() => (DBObject)MemberwiseClone();
+        public void Dispose() { } // holds no native memory to free
     }
 
     public class BlockTable : DBObject
