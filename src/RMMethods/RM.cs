@@ -63,8 +63,9 @@ namespace RMMethods
         /// </summary>
         public static void RamObj(Entity ent, out Point3dCollection P3dc)
         {
-            Point3d min = ent.GeometricExtents.MinPoint;
-            Point3d max = ent.GeometricExtents.MaxPoint;
+            Extents3d extents = ent.GeometricExtents;
+            Point3d min = extents.MinPoint;
+            Point3d max = extents.MaxPoint;
             P3dc = new Point3dCollection();
             P3dc.Add(new Point3d(min.X, min.Y, min.Z));
             P3dc.Add(new Point3d(max.X, min.Y, min.Z));
