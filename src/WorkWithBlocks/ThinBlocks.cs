@@ -3,10 +3,6 @@ namespace WorkWithBlocks
     using HostMgd.ApplicationServices;
     using HostMgd.EditorInput;
     using RMMethods;
-    using System;
-    using System.Runtime.CompilerServices;
-    using System.Windows.Forms;
-    using Application = HostMgd.ApplicationServices.Application;
     using Teigha.DatabaseServices;
     using Teigha.Geometry;
     using Teigha.Runtime;
