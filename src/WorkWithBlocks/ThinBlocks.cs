@@ -19,9 +19,6 @@ namespace WorkWithBlocks
             Database db = doc.Database;
             Editor ed = doc.Editor;
             string sNewLayerName = "0 невидимый";
-            MText mText = new MText();
-            DBText dBText = new DBText();
-            DBPoint dbPoint = new DBPoint();
             ProgressMeter pm = new ProgressMeter();
             // Clears queued messages before the filter is installed.
             System.Windows.Forms.Application.DoEvents();
@@ -59,8 +56,6 @@ namespace WorkWithBlocks
                 }
                 else
                 {
-                    ObjectIdCollection ObjIds = new ObjectIdCollection();
-                    int CountAll = 2;
                     TypedValue[] FltrLst;
                     // The filter is built from the picked object, so SelectAll returns every
                     // object of the same kind, the picked one included.
@@ -69,11 +64,10 @@ namespace WorkWithBlocks
                     PromptSelectionResult selRes = ed.SelectAll(filter);
                     if (selRes.Status == PromptStatus.OK)
                     {
-                        ObjIds = new ObjectIdCollection(selRes.Value.GetObjectIds());
+                        ObjectIdCollection ObjIds = new ObjectIdCollection(selRes.Value.GetObjectIds());
                         pm.Start("Ищу наложения");
                         // The meter limit is the number of objects found by the filter.
-                        CountAll = ObjIds.Count;
-                        pm.SetLimit(CountAll);
+                        pm.SetLimit(ObjIds.Count);
                         for (int i = 0; i < ObjIds.Count; i++)
                         {
                             // On cancel the meter is stopped and the filter removed before
@@ -85,7 +79,6 @@ namespace WorkWithBlocks
                                 System.Windows.Forms.Application.RemoveMessageFilter(oFilter);
                                 return;
                             }
-                            Point3dCollection points = new Point3dCollection();
                             DBObject ObjForframe = ObjIds[i].GetObject(OpenMode.ForWrite);
                             Point3dCollection P3dc = new Point3dCollection();
                             // The DXF names checked here match the four classes allowed at the
@@ -122,8 +115,7 @@ namespace WorkWithBlocks
                             {
                                 continue;
                             }
-                            ObjectIdCollection IdsInFram = new ObjectIdCollection();
-                            IdsInFram = new ObjectIdCollection(psrInFram.Value.GetObjectIds());
+                            ObjectIdCollection IdsInFram = new ObjectIdCollection(psrInFram.Value.GetObjectIds());
                             // The crossing polygon is the object's own frame, so it always catches
                             // the object itself. Removing it leaves only other objects; otherwise
                             // every object would count as overlapped.
