@@ -31,11 +31,11 @@ namespace WorkWithBlocks
             // paths.
             using (Transaction transaction = db.TransactionManager.StartTransaction())
             {
-                BlockTable table = transaction.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
-                BlockTableRecord recordSpace = transaction.GetObject(table[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
-                LayerTable table2 = transaction.GetObject(db.LayerTableId, OpenMode.ForWrite) as LayerTable;
+                BlockTable blockTable = transaction.GetObject(db.BlockTableId, OpenMode.ForRead) as BlockTable;
+                BlockTableRecord recordSpace = transaction.GetObject(blockTable[BlockTableRecord.ModelSpace], OpenMode.ForWrite) as BlockTableRecord;
+                LayerTable layerTable = transaction.GetObject(db.LayerTableId, OpenMode.ForWrite) as LayerTable;
                 LayerTableRecord NewLayer = new LayerTableRecord();
-                RM.LayerAdd(NewLayer, sNewLayerName, transaction, table2);
+                RM.LayerAdd(NewLayer, sNewLayerName, transaction, layerTable);
                 // Objects on a layer that is off stay in the drawing but are not displayed.
                 NewLayer.IsOff = true;
                 PromptEntityOptions peo = new PromptEntityOptions("\nВыберите пример объекта для прореживания (Блок,Текст,Мтекст или Точка)");
