@@ -16,7 +16,7 @@ namespace WorkWithComunications
         /// <summary>
         /// Количество знаков после запятой, в привышениях
         /// </summary>
-        public static int decimalPlacesNumber = -32768;
+        public static int decimalPlacesNumber = short.MinValue;
         /// <summary>
         /// Расчет превышений в местах пересечения осей
         /// </summary>
@@ -44,7 +44,7 @@ namespace WorkWithComunications
 
                 // The sentinel means "not asked yet"; the static value then holds for later runs
                 // of the command.
-                if (decimalPlacesNumber == -32768)
+                if (decimalPlacesNumber == short.MinValue)
                 {
                     PromptIntegerOptions pdo = new PromptIntegerOptions("Введите нужное количество знаков после запятой, в превышениях");
                     pdo.LowerLimit = 0;
@@ -77,7 +77,7 @@ namespace WorkWithComunications
                     // Starting at i + 1 tests each pair once and never a curve against itself.
                     for (int k = i + 1; k < flatCurves.Count; k++)
                     {
-                        flatCurves[i].IntersectWith(flatCurves[k], Intersect.OnBothOperands, intersPoints, (IntPtr)0, (IntPtr)0); // Определили, есть ли пересечения
+                        flatCurves[i].IntersectWith(flatCurves[k], Intersect.OnBothOperands, intersPoints, IntPtr.Zero, IntPtr.Zero); // Определили, есть ли пересечения
                         // The step undoes itself, so j stays 0; with RemoveAt below, the loop
                         // drains intersPoints one point at a time.
                         for (int j = 0; j < intersPoints.Count; j--, j++)
@@ -85,8 +85,8 @@ namespace WorkWithComunications
                             Point3dCollection xlinePointColl = new Point3dCollection(); // Точки пересечения с выбранными кривыми
                             xline.BasePoint = intersPoints[j];
                             xline.UnitDir = Vector3d.ZAxis;
-                            xline.IntersectWith(curves[i], Intersect.OnBothOperands, xlinePointColl, (IntPtr)0, (IntPtr)0);
-                            xline.IntersectWith(curves[k], Intersect.OnBothOperands, xlinePointColl, (IntPtr)0, (IntPtr)0);
+                            xline.IntersectWith(curves[i], Intersect.OnBothOperands, xlinePointColl, IntPtr.Zero, IntPtr.Zero);
+                            xline.IntersectWith(curves[k], Intersect.OnBothOperands, xlinePointColl, IntPtr.Zero, IntPtr.Zero);
                             // Fewer than two points means the vertical line missed a curve, so no
                             // label is placed.
                             if (xlinePointColl.Count > 1) // Если количество точек больше 1, то есть какие-то выбранные нами две кривые перпендикулярные оси Xline, то необходимо посчитать превышение
