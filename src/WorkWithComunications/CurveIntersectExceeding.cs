@@ -78,9 +78,9 @@ namespace WorkWithComunications
                     for (int k = i + 1; k < flatCurves.Count; k++)
                     {
                         flatCurves[i].IntersectWith(flatCurves[k], Intersect.OnBothOperands, intersPoints, IntPtr.Zero, IntPtr.Zero); // Определили, есть ли пересечения
-                        // The step undoes itself, so j stays 0; with RemoveAt below, the loop
-                        // drains intersPoints one point at a time.
-                        for (int j = 0; j < intersPoints.Count; j--, j++)
+                        // With no step, j stays 0; with RemoveAt below, the loop drains
+                        // intersPoints one point at a time.
+                        for (int j = 0; j < intersPoints.Count;)
                         {
                             Point3dCollection xlinePointColl = new Point3dCollection(); // Точки пересечения с выбранными кривыми
                             xline.BasePoint = intersPoints[j];
