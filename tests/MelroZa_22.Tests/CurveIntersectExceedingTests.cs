@@ -10,7 +10,7 @@ namespace MelroZa_22.Tests
         [Fact]
         public void LabelsHeightDifferenceAtEachPlanCrossing()
         {
-            CurveIntersectExceeding.decimalPlacesNumber = -32768;
+            CurveIntersectExceeding.decimalPlacesNumber = short.MinValue;
             string all = Session.Run(Drawing, "CurveIntersectExceeding\n-1\n16\n2\n5 6 7 8 9\n", out string last);
             Assert.Contains("Будет обработано 4 объектов.", all);
             Assert.EndsWith($"9 TEXT 0 0,0,0 x\n10 TEXT 0 5,5,0 {1.46}\n11 TEXT 0 5,5,0 {0.37}\n12 TEXT 0 5,5,0 {1.09}\n", last);
