@@ -79,7 +79,6 @@ namespace Teigha.DatabaseServices
         }
 
         internal IEnumerable<Entity> ModelSpace => Objs.OfType<Entity>().Where(e => e.OwnerId == CurrentSpaceId);
-        internal bool IsOff(string layer) => Objs.OfType<LayerTableRecord>().Any(l => l.Name == layer && l.IsOff);
     }
 
     public class TransactionManager

@@ -135,7 +135,8 @@ namespace HostMgd.EditorInput
         public PromptSelectionResult SelectCrossingPolygon(Point3dCollection polygon)
         {
             Extents3d box = Extents3d.Box(polygon);
-            return new PromptSelectionResult(db.ModelSpace.Where(e => !db.IsOff(e.Layer) && e.GeometricExtents.Touches(box)));
+            HashSet<string> off = new HashSet<string>(db.Objs.OfType<LayerTableRecord>().Where(l => l.IsOff).Select(l => l.Name));
+            return new PromptSelectionResult(db.ModelSpace.Where(e => !off.Contains(e.Layer) && e.GeometricExtents.Touches(box)));
         }
     }
 }
